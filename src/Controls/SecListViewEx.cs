@@ -50,10 +50,10 @@ namespace MinoTia.Security.ResourceSecurityProperties.Controls
             ListViewItem item = base.AddDefinition(def);
             if (item != null)
             {
-                // Two sub-items fill the Allow and Deny columns; OnDrawSubItem picks out cells
-                // whose text is "X".
-                item.SubItems.Add(new ListViewItem.ListViewSubItem(item, "X"));
-                item.SubItems.Add(new ListViewItem.ListViewSubItem(item, "Y"));
+                // Two sub-items fill the Allow and Deny columns; the "X" goes in the Allow cell for
+                // an allow and in the Deny cell for a deny, and OnDrawSubItem picks it out.
+                item.SubItems.Add(new ListViewItem.ListViewSubItem(item, allow ? "X" : "Y"));
+                item.SubItems.Add(new ListViewItem.ListViewSubItem(item, allow ? "Y" : "X"));
             }
        
             return item;

@@ -8,10 +8,10 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms {
 
     public class TestServer {
         /// <summary>
-        /// Integrated Security=SSPI, so the procedures run under the Windows account of the user
-        /// running the tool.
+        /// The application config's connection string AUTHZ; without one, Integrated Security=SSPI,
+        /// so the procedures run under the Windows account of the user running the tool.
         /// </summary>
-        private string CONNECTION = @"Data Source=dbserver.example\INSTANCE;Initial Catalog=AUTHZ;Persist Security Info=False;Integrated Security=SSPI";
+        private string CONNECTION = System.Configuration.ConfigurationManager.ConnectionStrings["AUTHZ"] != null ? System.Configuration.ConfigurationManager.ConnectionStrings["AUTHZ"].ConnectionString : @"Data Source=dbserver.example\INSTANCE;Initial Catalog=AUTHZ;Persist Security Info=False;Integrated Security=SSPI";
 
 
         /// <summary>
@@ -129,8 +129,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms {
         }
 
         /// <summary>
-        /// Returns null on any error and an empty list otherwise, because the reader loop adds
-        /// nothing; callers must handle both.
+        /// Returns null on any error and otherwise one entry per row, from its ROLE_ID and
+        /// ACTION_ID; callers must handle both.
         /// </summary>
         public System.Collections.Generic.List<MinoTia.Security.Authorization.PolicyAdministrationPoint.Role_Operation> GetConnectedRolesAndOperations(string resourceID) {
 
@@ -157,6 +157,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms {
                         // loop throws.
                         using (SqlDataReader dr = cmd.ExecuteReader()) {
                             while (dr.Read()) {
+                                arrConnected.Add(new MinoTia.Security.Authorization.PolicyAdministrationPoint.Role_Operation { RoleGuid = new Guid(dr["ROLE_ID"].ToString()), OperationGuid = new Guid(dr["ACTION_ID"].ToString()) });
                             }
                         }
                     }
