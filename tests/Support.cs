@@ -18,9 +18,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
     /// </summary>
     public abstract class StoreTests
     {
-        public const string Editors = "c3000000-0000-4000-8000-000000000001";
         public const string Read = "a1000000-0000-4000-8000-000000000001";
-        public const string Write = "a1000000-0000-4000-8000-000000000002";
         public const string Publish = "a1000000-0000-4000-8000-000000000004";
 
         protected static readonly string StorePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestStore.xml");
@@ -152,7 +150,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
             }
         }
 
-        /// <summary>Selects the one item of the list whose text is text.</summary>
+        /// <summary>Selects just the items of the list whose texts are given.</summary>
         public static void Select(Form form, string list, params string[] texts)
         {
             ListView view = Get<ListView>(form, list);
