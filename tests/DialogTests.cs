@@ -16,6 +16,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
             new Ui().On<FrmSecurityProperties>(form =>
             {
                 Ui.Select(form, "lsvRoles", "CORP\\Editors");
+                Assert.Equal("'CORP\\Editors' Permissions:", Ui.Get<Label>(form, "lblPermissions").Text);
                 Assert.True(Ui.Get<CheckedListBox>(form, "lsvPermissions").CheckedItems.Cast<Controls.DefinitionBaseItem>().Single().Id == Read);
                 Ui.Check(form, "Write", true);
                 Ui.Check(form, "Read", false);
@@ -27,6 +28,28 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
 
             Assert.Empty(Application.OpenForms.OfType<FrmProgress>());
             Assert.Equal(new[] { "Templates|T1|CORP\\Editors|Write" }, Grants());
+        }
+
+        [Fact]
+        public void EachApplyInOneDialogComparesAgainstWhatTheLastOneSaved()
+        {
+            new Ui().On<FrmSecurityProperties>(form =>
+            {
+                Ui.Select(form, "lsvRoles", "CORP\\Editors");
+                Ui.Check(form, "Read", false);
+                Ui.Click(form, "btnApply");
+                Assert.Empty(Grants());
+                Ui.Check(form, "Read", true);
+                Ui.Click(form, "btnApply");
+                Assert.Equal(new[] { "Templates|T1|CORP\\Editors|Read" }, Grants());
+                Ui.Check(form, "Write", true);
+                Ui.Click(form, "btnApply");
+                Assert.Equal(new[] { "Templates|T1|CORP\\Editors|Read", "Templates|T1|CORP\\Editors|Write" }, Grants());
+                Ui.Click(form, "btnRemove");
+                Ui.Click(form, "btnOK");
+            }).Run(() => new SecurityProperties().Show("RLUS_Template", "Templates", "T1"));
+
+            Assert.Empty(Grants());
         }
 
         [Fact]

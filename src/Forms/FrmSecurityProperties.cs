@@ -368,14 +368,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
 
             using (AdministrativeFunctionsClient client = new AdministrativeFunctionsClient())
             {
-                string resources = "";
-                for (int i = 0; i < _resourceRoots.Count; i++)
-                {
-                    // One "root;extension;type;" group per resource, so two resources give
-                    // "r1;e1;t1;r2;e2;t2;".
-                    resources = resources + _resourceRoots[i] + ";" + _resourceExtensions[i] + ";" + _resourceTypes[i] + ";";
-                }
-                this.oRoleResourceList = client.GetBulkPolicies(resources);
+                this.oRoleResourceList = client.GetBulkPolicies(BulkPoliciesRequest());
             }
             {
                 for (int i = 0; i < _resourceExtensions.Count; i++)
@@ -394,6 +387,20 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                 bw.WorkerSupportsCancellation = true;
                 bw.RunWorkerCompleted += bw_RunWorkerCompleted;
             }
+        }
+
+        /// <summary>
+        /// One "root;extension;type;" group per resource, so two resources give
+        /// "r1;e1;t1;r2;e2;t2;".
+        /// </summary>
+        private string BulkPoliciesRequest()
+        {
+            string resources = "";
+            for (int i = 0; i < _resourceRoots.Count; i++)
+            {
+                resources = resources + _resourceRoots[i] + ";" + _resourceExtensions[i] + ";" + _resourceTypes[i] + ";";
+            }
+            return resources;
         }
 
         /// <summary>
@@ -747,6 +754,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
             using (AdministrativeFunctionsClient adm = new AdministrativeFunctionsClient())
             {
                 BulkApplyPermssions(adm);
+                // The next save compares against what is now saved.
+                this.oRoleResourceList = adm.GetBulkPolicies(BulkPoliciesRequest());
             }
         }
 
@@ -786,7 +795,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
             if (lsvRoles.SelectedDefinitions.Count == 1)
             {
                 lsvPermissions.Enabled = true;
-                lblPermissions.Text = Properties.Resources.IDS_lblPermissions + " " + lsvRoles.SelectedDefinitions[0].Name + ":";
+                lblPermissions.Text = String.Format(Properties.Resources.IDS_lblPermissions, lsvRoles.SelectedDefinitions[0].Name) + ":";
                 Role r = lsvRoles.SelectedDefinitions[0] as Role;
 
                 foreach (string s in r.Permissions)
