@@ -42,8 +42,8 @@ namespace MinoTia.Security.ResourceSecurityProperties
 
         /// <summary>
         /// Each Show overload opens the dialog modally and relays its BeforeApplyPermissions event
-        /// through this instance; any exception from the dialog is swallowed, so callers get no
-        /// error signal.
+        /// through this instance; an exception from the dialog reaches the caller, and the dialog
+        /// is disposed once it closes.
         /// </summary>
         public void Show(string resourceType, string resourceRoot, string resourceExtension)
         {
@@ -54,8 +54,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
 
         /// <summary>
@@ -71,8 +73,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
     
         /// <summary>
@@ -88,8 +92,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
 
         public void Show(string resourceType, List<string> resourceRoots, List<string> resourceExtensions, bool confirmInheritance)
@@ -101,8 +107,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
         
         public void Show(List<string> resourceTypes, List<string> resourceRoots, List<string> resourceExtensions)
@@ -114,8 +122,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
 
         public void Show(List<string> resourceTypes, List<string> resourceRoots, List<string> resourceExtensions, bool confirmInheritance)
@@ -127,8 +137,10 @@ namespace MinoTia.Security.ResourceSecurityProperties
             {
                 frmSecurityProperties.ShowDialog();
             }
-            catch
-            { }
+            finally
+            {
+                frmSecurityProperties.Dispose();
+            }
         }
 
         /// <summary>
@@ -179,12 +191,9 @@ namespace MinoTia.Security.ResourceSecurityProperties
 
                     foreach (DefinitionBase action in operations)
                     {
-                        // Guid text and definition Ids are compared case-insensitively. Find keeps
-                        // only the first matching role per operation, so if several roles hold the
-                        // same operation on the parent, only one is copied to each child.
-                        Role_Operation role_Operation = roleOperations.Find(ro => ro.OperationGuid.ToString().ToUpperInvariant() == action.Id.ToUpperInvariant());
-
-                        if (role_Operation != null)
+                        // Guid text and definition Ids are compared case-insensitively. Every role
+                        // that holds the operation on the parent is copied to each child.
+                        foreach (Role_Operation role_Operation in roleOperations.FindAll(ro => ro.OperationGuid.ToString().ToUpperInvariant() == action.Id.ToUpperInvariant()))
                         {
                             administrativeFunctions.InsertPermissionForResourceAndOperation(key, role_Operation.RoleGuid.ToString(), action.Id);
                         }
@@ -194,7 +203,7 @@ namespace MinoTia.Security.ResourceSecurityProperties
         }
 
         /// <summary>
-        /// Single-child variant. Unlike the list overload, FindAll copies every role that holds a
+        /// Single-child variant. As in the list overload, FindAll copies every role that holds a
         /// matching operation.
         /// </summary>
         public void CopyPermissions(string parentResourceType, string parentResourceRoot, string parentResourceExtension, string childResourceType, string childResourceRoot, string childResourceExtension)
@@ -248,8 +257,7 @@ namespace MinoTia.Security.ResourceSecurityProperties
 
                 UserGroup userGroup;
                 // A local match is used only when a local domain is known; otherwise the remote
-                // list is searched. A name in neither list gives a null userGroup and a
-                // NullReferenceException on the next line.
+                // list is searched. A name in neither list throws an ArgumentException.
                 userGroup = localUsers.Find(ug => ug.Name.ToLowerInvariant() == userName.ToLowerInvariant());
                 if (userGroup != null && !string.IsNullOrEmpty(localDomain))
                 {
@@ -258,6 +266,8 @@ namespace MinoTia.Security.ResourceSecurityProperties
                 else
                 {
                     userGroup = remoteUsers.Find(ug => ug.Name.ToLowerInvariant() == userName.ToLowerInvariant());
+                    if (userGroup == null)
+                        throw new ArgumentException("No user or group is named '" + userName + "'.", "userName");
                     roleName = remoteDomain + "\\" + userGroup.Name;
                 }
 

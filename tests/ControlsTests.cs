@@ -1,6 +1,7 @@
 using System.Windows.Forms;
 using MinoTia.Security.Authorization.PolicyAdministrationPoint;
 using MinoTia.Security.ResourceSecurityProperties.Controls;
+using MinoTia.Security.ResourceSecurityProperties.Utils;
 using Xunit;
 
 namespace MinoTia.Security.ResourceSecurityProperties.Tests
@@ -20,6 +21,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
 
                 list.RemoveDefinition(new Task { Id = "2" });
                 Assert.Equal(new[] { "role", "operation" }, list.Definitions.ConvertAll(d => d.Name));
+                Assert.Equal(new[] { "role", "operation" }, ListViewItemCollectionConverter.ToList(list.Items));
             }
         }
 

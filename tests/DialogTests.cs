@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using MinoTia.Security.Authorization.PolicyAdministrationPoint;
@@ -21,10 +22,15 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
                 Ui.Check(form, "Write", true);
                 Ui.Check(form, "Read", false);
                 Assert.True(Ui.Get<Button>(form, "btnApply").Enabled);
+                // A save that fails is shown and leaves Apply enabled, so it can be sent again.
+                File.Move(StorePath, StorePath + ".away");
+                Ui.Click(form, "btnApply");
+                File.Move(StorePath + ".away", StorePath);
+                Assert.True(Ui.Get<Button>(form, "btnApply").Enabled);
                 Ui.Click(form, "btnApply");
                 Assert.False(Ui.Get<Button>(form, "btnApply").Enabled);
                 form.Close();
-            }).Run(() => new SecurityProperties().Show("RLUS_Template", "Templates", "T1"));
+            }).OnMessageBox(delegate { }, "OK").Run(() => new SecurityProperties().Show("RLUS_Template", "Templates", "T1"));
 
             Assert.Empty(Application.OpenForms.OfType<FrmProgress>());
             Assert.Equal(new[] { "Templates|T1|CORP\\Editors|Write" }, Grants());

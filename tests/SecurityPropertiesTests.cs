@@ -37,7 +37,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
         }
 
         [Fact]
-        public void CopyPermissionsToListCopiesOnlyTheFirstRolePerOperationAndOnlyOperationsOfTheChildType()
+        public void CopyPermissionsToListCopiesEveryRolePerOperationAndOnlyOperationsOfTheChildType()
         {
             AddSecondRole();
 
@@ -45,9 +45,9 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
 
             Assert.Equal(new[]
             {
-                "Orgs|O1|CORP\\Editors|Read",
+                "Orgs|O1|CORP\\Editors|Read", "Orgs|O1|CORP\\asmith|Read",
                 "Templates|T1|CORP\\Editors|Read", "Templates|T1|CORP\\asmith|Publish", "Templates|T1|CORP\\asmith|Read",
-                "Templates|T2|CORP\\Editors|Read", "Templates|T2|CORP\\asmith|Publish",
+                "Templates|T2|CORP\\Editors|Read", "Templates|T2|CORP\\asmith|Publish", "Templates|T2|CORP\\asmith|Read",
             }, Grants());
         }
 

@@ -55,12 +55,12 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
         }
 
         [Fact]
-        public void ClearWithoutExtensionFailsSilentlyAndKeepsTheRows()
+        public void ClearWithoutExtensionShowsTheErrorAndKeepsTheRows()
         {
             TestServer server = new TestServer();
             server.InsertPermissionForResourceAndOperation("Reports|Q3", Role, Read);
 
-            server.ClearPermissionsForResource("Reports");
+            new Ui().OnMessageBox(delegate { }, "OK").Run(() => server.ClearPermissionsForResource("Reports"));
 
             Assert.Equal(new[] { Role + "/" + Read }, List(server, "Reports|Q3"));
             server.ClearPermissionsForResource("Reports|Q3");

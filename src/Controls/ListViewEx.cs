@@ -20,10 +20,13 @@ namespace MinoTia.Security.ResourceSecurityProperties.Controls
         {
             InitializeComponent();
             // Image keys are the DefinitionType names, which AddDefinition uses to pick an icon;
-            // the icons are loaded at 16x16 to match the image list.
-            imlSmall.Images.Add(DefinitionType.Role.ToString(), new System.Drawing.Icon(Resources.Role, 16, 16));
-            imlSmall.Images.Add(DefinitionType.Task.ToString(), new System.Drawing.Icon(Resources.Task, 16, 16));
-            imlSmall.Images.Add(DefinitionType.Operation.ToString(), new System.Drawing.Icon(Resources.Operation, 16, 16));
+            // the icons are loaded at 16x16 to match the image list, which keeps its own copies.
+            using (System.Drawing.Icon role = new System.Drawing.Icon(Resources.Role, 16, 16))
+                imlSmall.Images.Add(DefinitionType.Role.ToString(), role);
+            using (System.Drawing.Icon task = new System.Drawing.Icon(Resources.Task, 16, 16))
+                imlSmall.Images.Add(DefinitionType.Task.ToString(), task);
+            using (System.Drawing.Icon operation = new System.Drawing.Icon(Resources.Operation, 16, 16))
+                imlSmall.Images.Add(DefinitionType.Operation.ToString(), operation);
             this.SmallImageList = imlSmall;
         }
 

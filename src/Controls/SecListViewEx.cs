@@ -62,7 +62,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Controls
         protected override void OnDrawSubItem(DrawListViewSubItemEventArgs e)
         {
             // A 2-pixel black border is drawn around every cell before the base drawing runs.
-            e.Graphics.DrawRectangle(new Pen(Color.Black, 2), e.SubItem.Bounds);
+            using (Pen border = new Pen(Color.Black, 2))
+                e.Graphics.DrawRectangle(border, e.SubItem.Bounds);
             if (e.SubItem.Text == "X")
             {
                 e.Graphics.DrawRectangle(Pens.AliceBlue, e.Bounds);

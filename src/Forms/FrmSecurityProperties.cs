@@ -706,10 +706,17 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
 
 
         /// <summary>
-        /// Runs on the UI thread, where the worker was created.
+        /// Runs on the UI thread, where the worker was created. A save that failed is shown, and
+        /// Apply is enabled again so the changes can be sent once more.
         /// </summary>
         private void bw_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
+            if (e.Error != null)
+            {
+                btnApply.Enabled = true;
+                MessageBox.Show(e.Error.Message);
+            }
+
             if (_resourceExtensions.Count > 0)
             {
                 progress.Canceled -= progress_Canceled;

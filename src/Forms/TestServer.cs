@@ -15,8 +15,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms {
 
 
         /// <summary>
-        /// Unlike the other methods, every exception here, including one from a resourceID with no
-        /// '|', is swallowed and nothing is shown to the user.
+        /// As in the other methods, an error, including one from a resourceID with no '|', is shown
+        /// in a message box and not rethrown.
         /// </summary>
         public void ClearPermissionsForResource(string resourceID) {
 
@@ -49,7 +49,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms {
                         cmd.ExecuteNonQuery();
                     }
                 }
-            } catch {
+            } catch (Exception err) {
+                MessageBox.Show(err.ToString());
             }
         }
 

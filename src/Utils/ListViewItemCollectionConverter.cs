@@ -13,11 +13,10 @@ namespace MinoTia.Security.ResourceSecurityProperties.Utils
         public static List<string> ToList(ListView.ListViewItemCollection lvic)
         {
             List<string> items=new List<string>();
-            // Each item is taken as ICloneable and turned into text with ToString, giving one
-            // string per item in list order.
-            foreach(ICloneable c in lvic)
+            // Each item gives its text, one string per item in list order.
+            foreach(ListViewItem c in lvic)
             {
-                items.Add(c.ToString());
+                items.Add(c.Text);
             }
             return items;
         }

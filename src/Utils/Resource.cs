@@ -107,8 +107,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Utils
             if (r.Permissions.Contains(permission))
                 r.Permissions.Remove(permission);
 
-            //If this resource does not have more role, it will be removed
-            if(this.RoleList.Count == 0)
+            //If the role has no more permissions on this resource, it will be removed
+            if(r.Permissions.Count == 0)
                 this.RoleList.Remove(r);
 
             // Pending deletions are grouped per role; a permission is recorded at most once per
