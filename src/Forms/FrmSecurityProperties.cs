@@ -51,7 +51,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
         private readonly Dictionary<string, Dictionary<Guid, bool>> _checkedItems = new Dictionary<string, Dictionary<Guid, bool>>();
         /// <summary>
         /// Pending grants and removals for all resources, sent in one call each by
-        /// BulkApplyPermssions. QueueItem.Equals keeps duplicates out.
+        /// BulkApplyPermissions. QueueItem.Equals keeps duplicates out.
         /// </summary>
         private List<QueueItem> _insertQueue = new List<QueueItem>();
         private List<QueueItem> _deleteQueue = new List<QueueItem>();
@@ -733,7 +733,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
 
         /// <summary>
         /// Runs on the worker thread. The queues are rebuilt from scratch on every save. If a
-        /// cancel is seen before the last resource, the method returns before BulkApplyPermssions,
+        /// cancel is seen before the last resource, the method returns before BulkApplyPermissions,
         /// so nothing is sent.
         /// </summary>
         private void AssignResources()
@@ -753,14 +753,14 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                 // Resets oRoleList to resource i's loaded roles, which is the baseline the diff
                 // compares against.
                 LoadActualList(false, i);
-                ApplyPermssionsForResource(_hasConfirmedInheritance, i);
+                ApplyPermissionsForResource(_hasConfirmedInheritance, i);
                 progress.Increment();
             }
 
             // Save queued permissions
             using (AdministrativeFunctionsClient adm = new AdministrativeFunctionsClient())
             {
-                BulkApplyPermssions(adm);
+                BulkApplyPermissions(adm);
                 // The next save compares against what is now saved.
                 this.oRoleResourceList = adm.GetBulkPolicies(BulkPoliciesRequest());
             }
@@ -879,7 +879,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
         /// lose the ones that were unchecked. A change is copied to the other resources only when
         /// confirmInheritance is set and the question was answered Yes.
         /// </summary>
-        private void ApplyPermssionsForResource(bool hasConfirmed, int index)
+        private void ApplyPermissionsForResource(bool hasConfirmed, int index)
         {
             List<DefinitionBase> roleDefinitions = new List<DefinitionBase>();
             if (lsvRoles.InvokeRequired)
@@ -887,7 +887,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
             else
                 GetRolesDefinitions(roleDefinitions);
             // Permissions per resource type, looked up once per call for CopyToAllResources.
-            Dictionary<string, List<DefinitionBase>> rTops = new Dictionary<string, List<DefinitionBase>>();
+            Dictionary<string, List<DefinitionBase>> resourceTypeOperations = new Dictionary<string, List<DefinitionBase>>();
 
             // Discover removed permissions
             bool stillExists;
@@ -953,7 +953,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                             if (_confirmInheritance)
                             {
                                 if (hasConfirmed)
-                                    CopyToAllResources(newRole.Id, guid, rTops, index);
+                                    CopyToAllResources(newRole.Id, guid, resourceTypeOperations, index);
                             }
                         }
                     }
@@ -992,7 +992,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                                     if (_confirmInheritance)
                                     {
                                         if (hasConfirmed)
-                                            CopyToAllResources(newRole.Id, guid, rTops, index);
+                                            CopyToAllResources(newRole.Id, guid, resourceTypeOperations, index);
                                     }
                                 }
                             }
@@ -1001,7 +1001,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                         // Delete actions
                         foreach (string action in oldRole.Permissions)
                         {
-                            bool isRemoved = false;
+                            bool isKept = false;
                             // Only permissions shown in the list can be deleted; the old role's
                             // other permissions stay.
                             if (initialActions.Exists(delegate(DefinitionBaseItem dbi) { return dbi.Id.Equals(action, StringComparison.InvariantCultureIgnoreCase); }))
@@ -1010,14 +1010,14 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                                 {
                                     if (newAction.Equals(action, StringComparison.InvariantCultureIgnoreCase))
                                     {
-                                        // isRemoved is set when the action is still in the new
+                                        // isKept is set when the action is still in the new
                                         // role. A delete is queued only when it stays false.
-                                        isRemoved = true;
+                                        isKept = true;
                                         break;
                                     }
                                 }
 
-                                if (!isRemoved)
+                                if (!isKept)
                                 {
                                     EnqueueDeletePermission(this._resourceRoots[index], this._resourceExtensions[index], oldRole.Id, action);
 
@@ -1115,17 +1115,17 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
 
                         foreach (string oldAction in oldRole.Permissions)
                         {
-                            bool isRemoved = false;
+                            bool isKept = false;
                             foreach (string newAction in newRole.Permissions)
                             {
                                 if (newAction.Equals(oldAction, StringComparison.InvariantCultureIgnoreCase))
                                 {
-                                    isRemoved = true;
+                                    isKept = true;
                                     break;
                                 }
                             }
 
-                            if (!isRemoved)
+                            if (!isKept)
                                 return true;
                         }
                     }
@@ -1227,7 +1227,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
         /// insert encodes its resource as "root|extension|type" and a delete as "root|extension".
         /// An empty queue makes no call.
         /// </summary>
-        private void BulkApplyPermssions(AdministrativeFunctionsClient adm)
+        private void BulkApplyPermissions(AdministrativeFunctionsClient adm)
         {
             int total = this._insertQueue.Count;
             string[] csvResources = new string[total];
