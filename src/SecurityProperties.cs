@@ -327,7 +327,7 @@ namespace MinoTia.Security.ResourceSecurityProperties
 
             try
             {
-                System.Guid test = new System.Guid(value);
+                new System.Guid(value);
             }
             catch
             {

@@ -201,7 +201,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
             List<DefinitionBase> defBaseRoles = new List<DefinitionBase>();
             foreach (Role r in roles)
             {
-                defBaseRoles.Add((DefinitionBase)r);
+                defBaseRoles.Add(r);
             }
             LoadCheckedItems(defBaseRoles, append, currentResourceRoles);
         }
@@ -341,11 +341,8 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
                     this.oActionList = new List<DefinitionBase>();
                 if (this.oRoleList == null)
                     this.oRoleList = new List<Role>();
-                List<DefinitionBase> actionsQueue = new List<DefinitionBase>();
-                List<Role> currentQueue = new List<Role>();
-
-                currentQueue = actual.RoleList;
-                actionsQueue = GetPermissionsByResourceType(_resourceTypes[index]);
+                List<Role> currentQueue = actual.RoleList;
+                List<DefinitionBase> actionsQueue = GetPermissionsByResourceType(_resourceTypes[index]);
 
                 foreach (DefinitionBase db in actionsQueue)
                     this.oActionList.Add(db);
@@ -450,7 +447,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Forms
             bool flag = true;
             try
             {
-                Guid guid = new Guid(value);
+                new Guid(value);
             }
             catch
             {
