@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MinoTia.Security.ResourceSecurityProperties.Tests
 {
-    /// <summary>The dialog's jobs, driven through SecurityProperties.Show as a host opens it.</summary>
+    /// <summary>The dialog, driven through SecurityProperties.Show as a host opens it.</summary>
     public class DialogTests : StoreTests
     {
         [Fact]

@@ -8,7 +8,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
     /// <summary>The calls that a host makes on SecurityProperties without the dialog.</summary>
     public class SecurityPropertiesTests : StoreTests
     {
-        private static List<string> L(params string[] items)
+        private static List<string> ListOf(params string[] items)
         {
             return new List<string>(items);
         }
@@ -31,7 +31,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
             AddSecondRole();
             new SecurityProperties().SetOwner("Organization", "Orgs", "O1", "CORP\\Editors");
 
-            new SecurityProperties().RemovePermissions(L("RLUS_Template"), L("Templates"), L("T1"));
+            new SecurityProperties().RemovePermissions(ListOf("RLUS_Template"), ListOf("Templates"), ListOf("T1"));
 
             Assert.Equal(new[] { "Orgs|O1|CORP\\Editors|Read", "Orgs|O1|CORP\\Editors|Write" }, Grants());
         }
@@ -41,7 +41,7 @@ namespace MinoTia.Security.ResourceSecurityProperties.Tests
         {
             AddSecondRole();
 
-            new SecurityProperties().CopyPermissions("RLUS_Template", "Templates", "T1", L("Organization", "RLUS_Template"), L("Orgs", "Templates"), L("O1", "T2"));
+            new SecurityProperties().CopyPermissions("RLUS_Template", "Templates", "T1", ListOf("Organization", "RLUS_Template"), ListOf("Orgs", "Templates"), ListOf("O1", "T2"));
 
             Assert.Equal(new[]
             {
